@@ -197,6 +197,7 @@ namespace AlbumControlLibrary
         public void Unselect()
         {
             PhotoFocusPath.Visibility = Visibility.Collapsed;
+            PhotoSelectedPath.Visibility = Visibility.Hidden;
         }
 
         /// <summary>
@@ -455,8 +456,8 @@ namespace AlbumControlLibrary
             CustomPhotoBoarderRectangle.Visibility = Visibility.Collapsed;
 
             this.ParentalUserControl = inParentalUserControl;
-            this.PhotoSharingMode = inPhotoSharingMode;
             this.isInWorkingArea = inWorkingAreaMode;
+            this.PhotoSharingMode = inPhotoSharingMode;
 
             if (DisplayFacebookIcon == true)
             {
