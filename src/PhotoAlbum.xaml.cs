@@ -611,9 +611,9 @@ namespace AlbumControlLibrary
                             {
                                 dXSpeed = (CanvasMousePositionOnMouseMove.X - pLastMousePositionRelatedToParentOnMouseMove.X) / MovingDuration * SpeedScaleFactor;
                                 dYSpeed = (CanvasMousePositionOnMouseMove.Y - pLastMousePositionRelatedToParentOnMouseMove.Y) / MovingDuration * SpeedScaleFactor;
+                                pLastMousePositionRelatedToParentOnMouseMove = CanvasMousePositionOnMouseMove;
+                                MouseDownTime = MouseDownTime.AddMilliseconds(MovingDuration);
                             }
-                            pLastMousePositionRelatedToParentOnMouseMove = CanvasMousePositionOnMouseMove;
-                            MouseDownTime = MouseDownTime.AddMilliseconds(MovingDuration);
                         }
 
 

@@ -461,12 +461,13 @@ namespace AlbumControlLibrary
                             {
                                 dXSpeed = (pMousePositionRelatedToParentOnMouseMove.X - pLastMousePositionRelatedToParentOnMouseMove.X) / TimeInterval * SpeedScaleFactor;
                                 dYSpeed = (pMousePositionRelatedToParentOnMouseMove.Y - pLastMousePositionRelatedToParentOnMouseMove.Y) / TimeInterval * SpeedScaleFactor;
-                            }
-                            // Store this mouse position at the parent canvas for the comparisons at next mouse move event.
-                            pLastMousePositionRelatedToParentOnMouseMove = pMousePositionRelatedToParentOnMouseMove;
 
-                            // Save current time as the comparison point for calculating time interval next mouse move event.
-                            MouseDownTime = MouseDownTime.AddMilliseconds(TimeInterval);
+                                // Store this mouse position at the parent canvas for the comparisons at next mouse move event.
+                                pLastMousePositionRelatedToParentOnMouseMove = pMousePositionRelatedToParentOnMouseMove;
+
+                                // Save current time as the comparison point for calculating time interval next mouse move event.
+                                MouseDownTime = MouseDownTime.AddMilliseconds(TimeInterval);
+                            }
                         }
                     }
                     else
