@@ -76,7 +76,7 @@ namespace AlbumControlLibrary
 		/// HitParent
 		/// </summary>
         public delegate void HitParentHandler(MusicAlbum sender);
-        private HitParentHandler d;
+        private HitParentHandler hitParentHandler;
         /// <summary>
         /// HitParent
         /// </summary>
@@ -84,11 +84,11 @@ namespace AlbumControlLibrary
         {
             add
             {
-                d = (HitParentHandler)Delegate.Combine(d, value);
+                hitParentHandler = (HitParentHandler)Delegate.Combine(hitParentHandler, value);
             }
             remove
             {
-                d = (HitParentHandler)Delegate.Remove(d, value);
+                hitParentHandler = (HitParentHandler)Delegate.Remove(hitParentHandler, value);
             }
         }
         
@@ -194,7 +194,7 @@ namespace AlbumControlLibrary
                 }
 
                 // HitParent detection.
-                if (d != null)
+                if (hitParentHandler != null)
                 {
                     if (Canvas.GetLeft(this) > -this.Width / 2 && Canvas.GetTop(this) > -this.Height / 2)
                     {
@@ -205,7 +205,7 @@ namespace AlbumControlLibrary
                                 dXSpeed = 0;
                                 dYSpeed = 0;
                                 this.MovingTimer.Stop();
-                                d(this);
+                                hitParentHandler(this);
                             }
                         }
                     }
@@ -242,10 +242,10 @@ namespace AlbumControlLibrary
             }
             else
             {
-                FormattedText f_GenericText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
-                if (f_GenericText.Width > 180)
+                FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
+                if (formattedText.Width > 180)
                 {
-                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(f_GenericText.Width / 180)) * 31;
+                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
                 }
                 else
                 {
@@ -383,10 +383,10 @@ namespace AlbumControlLibrary
             }
             else
             {
-                FormattedText f_GenericText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
-                if (f_GenericText.Width > 180)
+                FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
+                if (formattedText.Width > 180)
                 {
-                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(f_GenericText.Width / 180)) * 31;
+                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
                 }
                 else
                 {
@@ -494,7 +494,7 @@ namespace AlbumControlLibrary
             {
                 bool bOnParentCallAlready = false;
                 // HitParent detection.
-                if (d != null)
+                if (hitParentHandler != null)
                 {
                     if (Canvas.GetLeft(this) > -this.Width / 2 && Canvas.GetTop(this) > -this.Height / 2)
                     {
@@ -503,7 +503,7 @@ namespace AlbumControlLibrary
                             if (Canvas.GetTop(this) + this.Height / 2 < (this.Parent as UIElement).RenderSize.Height)
                             {
                                 bOnParentCallAlready = true;
-                                d(this);
+                                hitParentHandler(this);
                             }
                         }
                     }
@@ -638,10 +638,10 @@ namespace AlbumControlLibrary
 
 
 
-                    FormattedText f_GenericText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
-                    if (f_GenericText.Width > 180)
+                    FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
+                    if (formattedText.Width > 180)
                     {
-                        this.MusicTextBlock.Height = (double)Math.Ceiling((double)(f_GenericText.Width / 180)) * 31;
+                        this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
                     }
                     else
                     {
