@@ -124,12 +124,12 @@ namespace AlbumControlLibrary
             //==
             this.LargeTextMode = false;
 
-            this.MovingTimer.Interval = new TimeSpan(0, 0, 0, 0, 25);
+            this.MovingTimer.Interval = new TimeSpan(0, 0, 0, 0, 1000 / FPS);
             this.MovingTimer.Tick += new EventHandler(MovingTimer_Tick);
 
             WindowWidth = SystemParameters.PrimaryScreenWidth;
             WindowHeight = SystemParameters.PrimaryScreenHeight;
-            SpeedScaleFactor = Math.Min((double)(1920 / WindowWidth), (double)(1080 / WindowHeight)) * 0.80 * (1000d / FPS);
+            SpeedScaleFactor = Math.Min(1920 / WindowWidth, 1080 / WindowHeight) * 0.80 * (1000d / FPS);
 
             this.ParentalUserControl = inParentalUserControl;
         }
@@ -160,8 +160,7 @@ namespace AlbumControlLibrary
                 double dAlbumScaleFactorY = 1.0;
                 if (ParentalUserControl.RenderTransform != null)
                 {
-                    Matrix mTmpMatrix = ParentalUserControl.RenderTransform.Value;
-                    dAlbumScaleFactorX = mTmpMatrix.M11;
+                    dAlbumScaleFactorX = ParentalUserControl.RenderTransform.Value.M11;
                     dAlbumScaleFactorY = ParentalUserControl.RenderTransform.Value.M22;
                 }
 
@@ -185,12 +184,12 @@ namespace AlbumControlLibrary
                 if ((dXSpeed < 0 && dAlbumPositionLeft <= 0) || (dXSpeed > 0 && dAlbumPositionLeft >= WindowWidth - (this.Width * dAlbumScaleFactorX)))
                 {
                     dXSpeed = -0.80 * dXSpeed;
-                    dYSpeed = 0.68 * dYSpeed / 1.0;
+                    dYSpeed = 0.68 * dYSpeed;
                 }
                 if ((dYSpeed < 0 && dAlbumPositionTop <= 0) || (dYSpeed > 0 && dAlbumPositionTop >= WindowHeight - (this.Height * dAlbumScaleFactorY)))
                 {
                     dYSpeed = -0.80 * dYSpeed;
-                    dXSpeed = 0.68 * dXSpeed / 1.0;
+                    dXSpeed = 0.68 * dXSpeed;
                 }
 
                 // HitParent detection.
@@ -245,11 +244,11 @@ namespace AlbumControlLibrary
                 FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
                 if (formattedText.Width > 180)
                 {
-                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
+                    this.MusicTextBlock.Height = Math.Ceiling(formattedText.Width / 180) * 31;
                 }
                 else
                 {
-                    this.MusicTextBlock.Height = (double)31;
+                    this.MusicTextBlock.Height = 31;
                 }
             }
             this.Height = MusicAlbumControl.Height + MusicTextBlock.Height;
@@ -386,11 +385,11 @@ namespace AlbumControlLibrary
                 FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
                 if (formattedText.Width > 180)
                 {
-                    this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
+                    this.MusicTextBlock.Height = Math.Ceiling(formattedText.Width / 180) * 31;
                 }
                 else
                 {
-                    this.MusicTextBlock.Height = (double)31;
+                    this.MusicTextBlock.Height = 31;
                 }
             }
             this.Height = MusicAlbumControl.Height + MusicTextBlock.Height;
@@ -420,8 +419,7 @@ namespace AlbumControlLibrary
                 if (bCanMove == false)
                 {
                     //if outed one 30ms, meaning that the album is very likely to slide instead of being clicked.
-                    TimeSpan ts = DateTime.Now.Subtract(MouseDownTime);
-                    double ms = ts.TotalMilliseconds;
+                    double ms = DateTime.Now.Subtract(MouseDownTime).TotalMilliseconds;
                     if (ms > 30) { bCanMove = true; }
                 }
 
@@ -570,7 +568,7 @@ namespace AlbumControlLibrary
             (sender as UIElement).CaptureMouse();
 
             // Bring the album in front of the albums pressed earlier.
-            this.zIndex = Convert.ToInt32(this.MouseDownTime.Ticks >> 10 & 2147483647L);
+            this.zIndex = Convert.ToInt32(this.MouseDownTime.Ticks >> 10 & int.MaxValue);
             Canvas.SetZIndex(this, this.zIndex);
         }
         
@@ -641,11 +639,11 @@ namespace AlbumControlLibrary
                     FormattedText formattedText = new FormattedText(this.MusicTextBlock.Text, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(this.MusicTextBlock.FontFamily, this.MusicTextBlock.FontStyle, this.MusicTextBlock.FontWeight, this.MusicTextBlock.FontStretch), this.MusicTextBlock.FontSize, Brushes.Black);
                     if (formattedText.Width > 180)
                     {
-                        this.MusicTextBlock.Height = (double)Math.Ceiling((double)(formattedText.Width / 180)) * 31;
+                        this.MusicTextBlock.Height = Math.Ceiling(formattedText.Width / 180) * 31;
                     }
                     else
                     {
-                        this.MusicTextBlock.Height = (double)31;
+                        this.MusicTextBlock.Height = 31;
                     }
                     this.Height = MusicAlbumControl.Height + MusicTextBlock.Height;
                 }

@@ -124,8 +124,7 @@ namespace AlbumControlLibrary
 
                 if (ParentalUserControl.RenderTransform != null)
                 {
-                    Matrix RenderTransformValue = ParentalUserControl.RenderTransform.Value;
-                    parentScaleX = RenderTransformValue.M11;
+                    parentScaleX = ParentalUserControl.RenderTransform.Value.M11;
                     parentScaleY = ParentalUserControl.RenderTransform.Value.M22;
                 }
 
@@ -151,24 +150,24 @@ namespace AlbumControlLibrary
                 if (dXSpeed < 0 && xMostPosition <= 0)
                 {
                     dXSpeed = -0.8 * dXSpeed;
-                    dYSpeed = 0.6799999999999999 * dYSpeed / 1;
+                    dYSpeed = 0.68 * dYSpeed;
                 }
                 else if (dXSpeed > 0 && xMostPosition >= WindowWidth - (this.Width * parentScaleX))
                 {
                     dXSpeed = -0.8 * dXSpeed;
-                    dYSpeed = 0.6799999999999999 * dYSpeed / 1;
+                    dYSpeed = 0.68 * dYSpeed;
                 }
 
                 // Y Axis
                 if (dYSpeed < 0 && yMostPosition <= 0)
                 {
                     dYSpeed = -0.8 * dYSpeed;
-                    dXSpeed = 0.6799999999999999 * dXSpeed / 1;
+                    dXSpeed = 0.68 * dXSpeed;
                 }
                 else if (dYSpeed > 0 && yMostPosition >= WindowHeight - (this.Height * parentScaleY))
                 {
                     dYSpeed = -0.8 * dYSpeed;
-                    dXSpeed = 0.6799999999999999 * dXSpeed / 1;
+                    dXSpeed = 0.68 * dXSpeed;
                 }
 
                 // Checking whether this should be sent to the parent page.
@@ -324,8 +323,6 @@ namespace AlbumControlLibrary
             switch (inAlbumType)
             {
                 case PhotoAlbumType.CustomCover:
-                    ImageBrush ib = new ImageBrush();
-                    ImageDrawing id = new ImageDrawing();
                     BitmapImage bi = new BitmapImage();
 
                     if (!inAlbumUri.IsAbsoluteUri || inAlbumUri.Scheme.Equals("file"))
@@ -500,8 +497,7 @@ namespace AlbumControlLibrary
                 TransformedBitmap tb = new TransformedBitmap();
                 tb.BeginInit();
                 tb.Source = bi;
-                RotateTransform transform = new RotateTransform(90);
-                tb.Transform = transform;
+                tb.Transform = new RotateTransform(90);
                 tb.EndInit();
 
                 CustomPhotoRectangle.Stretch = System.Windows.Media.Stretch.Fill;
@@ -570,8 +566,7 @@ namespace AlbumControlLibrary
             {
                 if (bCanMove == false)
                 {
-                    DateTime CurrentTime = DateTime.Now;
-                    double Duration = CurrentTime.Subtract(MouseDownTime).TotalMilliseconds;
+                    double Duration = DateTime.Now.Subtract(MouseDownTime).TotalMilliseconds;
                     if (Duration > 30)
                     {
                         bCanMove = true;
@@ -703,7 +698,7 @@ namespace AlbumControlLibrary
                 double mouseXPosRelatedToCenter, mouseYPosRelatedToCenter;
                 Point CanvasMousePositionOnMouseDown = e.GetPosition(this.Parent as Canvas);
                 mouseXPosRelatedToCenter = CanvasMousePositionOnMouseDown.X - xMidPos;
-                mouseYPosRelatedToCenter = e.GetPosition(this.Parent as Canvas).Y - yMidPos;
+                mouseYPosRelatedToCenter = CanvasMousePositionOnMouseDown.Y - yMidPos;
                 dMouseDownAng = (Math.Atan2(mouseYPosRelatedToCenter, mouseXPosRelatedToCenter) * 180 / Math.PI - dRotateAngle);
                 dMouseDownDist = Math.Pow(mouseXPosRelatedToCenter * mouseXPosRelatedToCenter + mouseYPosRelatedToCenter * mouseYPosRelatedToCenter,
                                     0.5);
@@ -722,7 +717,7 @@ namespace AlbumControlLibrary
             }
             (sender as UIElement).CaptureMouse();
 
-            zIndex = Convert.ToInt32((MouseDownTime.Ticks >> 10) & 0x7FFFFFFF);
+            zIndex = Convert.ToInt32((MouseDownTime.Ticks >> 10) & int.MaxValue);
             Panel.SetZIndex(this, zIndex);
         }
 
