@@ -70,7 +70,7 @@ namespace AlbumControlLibrary
 
         public MusicAlbumInfo AlbumInfo = new MusicAlbumInfo();
 
-        #region > General (1/2)
+        #region General
 
         /// <summary>
 		/// HitParent
@@ -587,7 +587,7 @@ namespace AlbumControlLibrary
             }
         }
         #endregion
-        #region > General (2/2)
+        #region Properties
 		/// <summary>
 		/// IsSelected
 		/// </summary>
